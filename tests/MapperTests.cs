@@ -70,7 +70,7 @@ public class MapperTests
 		IDatabase database = Database();
 		database.Execute(Command(database, "CREATE TABLE Person (Id INTEGER, Name VARCHAR)"));
 		database.Execute(Command(database, "CREATE INDEX ByName ON Person (Name, Id)"));
-		DataTable indexDefs = database.GetIndexDefsForTable("Person");
+		DataTable indexDefs = Database().GetIndexDefsForTable("Person");
 		Assert.Equal(2, indexDefs.Rows.Count);
 		Assert.Equal("ByName", indexDefs.Rows[0]["IndexName"]);
 		Assert.Equal("Name", indexDefs.Rows[0]["ColumnName"]);

@@ -49,8 +49,7 @@ namespace Eco.Persistence.Blackfish
 			// indexed column.
 			DataTable table = CreateIndexDefsTable();
 			string[] restrictions = new string[] {null, null, tableName};
-			// Unlike AllTableNames, this does not call EnsureConnected first, so the connection
-			// must already be open.
+			EnsureConnected();
 			DataTable tmp = Connection.GetSchema("INDEXCOLUMNS",restrictions);
 			foreach (DataRow row in tmp.Rows)
 			{
